@@ -42,6 +42,7 @@ namespace Microsoft.Phone.Controls
                 Assembly assembly = Application.Current.GetType().Assembly;
                 string type = (string)XamlLoader.Read(assembly, source.OriginalString.TrimStart('/')).Attribute(XamlLoader.X + "Class");
                 page = (PhoneApplicationPage)Activator.CreateInstance(assembly.GetType(type));
+                page.NavigationService = new NavigationService { Frame = this };
             }
             catch (Exception)
             {
@@ -74,7 +75,6 @@ namespace Microsoft.Phone.Controls
             Content?.OnNavigatedFrom(args);
             CurrentSource = source;
             Content = page;
-            page.NavigationService = new NavigationService { Frame = this };
             page.OnNavigatedTo(args);
             Navigated?.Invoke(this, args);
         }
