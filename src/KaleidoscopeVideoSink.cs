@@ -91,11 +91,11 @@ namespace Kaleidoscope
                     int xPane = ((104 - h) * xApex + h * xBase) / 104;
 
                     int yStart = -60 * h / 104;
-                    int yClose = 60 * h / 104;
+                    int yEnd = 60 * h / 104;
 
                     double fractionFromApex = (double)h / 104;
 
-                    for (int v = yStart; v <= yClose; v++)
+                    for (int v = yStart; v <= yEnd; v++)
                     {
                         int yPane = yApex + v;
 
